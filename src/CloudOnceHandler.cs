@@ -2,7 +2,6 @@ using Trollpants.CloudOnce;
 using Trollpants.CloudOnce.CloudPrefs;
 using UnityEngine;
 using UnityEngine.Advertisements;
-using UnityEngine.SocialPlatforms;
 using UnityEngine.UI;
 
 public class CloudOnceHandler : MonoBehaviour
@@ -99,6 +98,10 @@ public class CloudOnceHandler : MonoBehaviour
     {
         try
         {
+            // No save (null) clears the cloud's saved game.
+            cloudLevelSave = save;
+            saveString.Value = save != null ? save.SaveToString() : string.Empty;
+            Cloud.Provider.Storage.Save();
         }
         catch
         {

@@ -44,7 +44,7 @@ public class ExitGameButton : MonoBehaviour
     {
         yield return new WaitForSeconds(0.1f);
 
-        RetroFadeEffect.instance.FadeOut();
+        FadeIn.instance.FadeOut();
         yield return new WaitForSeconds(0.4f);
 
         // Saved only after the fade, just before the scene changes.
