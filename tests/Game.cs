@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -99,6 +100,14 @@ public static class Game
     public static Block At(int x, int y)
     {
         return Level.grid[x, y];
+    }
+
+    /// <summary>
+    /// The board's numbers, cell by cell, 0 for the gap.
+    /// </summary>
+    public static int[] Numbers(LevelManager level)
+    {
+        return level.grid.Cast<Block>().Select(b => b == null ? 0 : b.number).ToArray();
     }
 
     /// <summary>

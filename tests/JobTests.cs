@@ -81,13 +81,13 @@ public class JobTests
         Block block = Game.NextToGap();
         Game.Run("tap " + block.gridX + " " + block.gridY);
         LevelManager before = Game.Level;
-        int[] numbers = before.grid.Cast<Block>().Select(b => b == null ? 0 : b.number).ToArray();
+        int[] numbers = Game.Numbers(before);
 
         Game.Run("click menu", "click exit", "wait 1");
 
         Assert.NotSame(before, Game.Level);
         Assert.True(Game.Level.shuffled);
-        Assert.Equal(numbers, Game.Level.grid.Cast<Block>().Select(b => b == null ? 0 : b.number));
+        Assert.Equal(numbers, Game.Numbers(Game.Level));
         Assert.Equal(1, Game.Level.moves);
         Assert.True(Game.Level.time >= before.time);
         Assert.Contains("[animation] exit: Out at speed 1.50", Game.Printed);

@@ -84,7 +84,7 @@ public class RuleTests
         Game.Run("click googleplay", "click signin", "wait 1");
         Block block = Game.NextToGap();
         Game.Run("tap " + block.gridX + " " + block.gridY, "wait 2");
-        int[] numbers = Game.Level.grid.Cast<Block>().Select(b => b == null ? 0 : b.number).ToArray();
+        int[] numbers = Game.Numbers(Game.Level);
         Game.Level.SaveLevel();
 
         // Another device: no local PlayerPrefs, the same cloud.
@@ -94,7 +94,7 @@ public class RuleTests
         Application.LoadLevelAsync(0);
         Game.Run("wait 1");
 
-        Assert.Equal(numbers, Game.Level.grid.Cast<Block>().Select(b => b == null ? 0 : b.number));
+        Assert.Equal(numbers, Game.Numbers(Game.Level));
         Assert.Equal(1, Game.Level.moves);
         Assert.True(Game.Level.time >= 2);
     }
