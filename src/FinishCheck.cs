@@ -13,15 +13,15 @@ public class FinishCheck
     /// </summary>
     public FinishType CheckIfFinished()
     {
-        if (ChceckStandardFinish())
+        if (CheckStandardFinish())
         {
             return FinishType.Standard;
         }
-        if (ChceckSnakeFinish())
+        if (CheckSnakeFinish())
         {
             return FinishType.Snake;
         }
-        if (ChceckMirroredFinish())
+        if (CheckMirroredFinish())
         {
             return FinishType.Mirror;
         }
@@ -60,7 +60,7 @@ public class FinishCheck
         return true;
     }
 
-    private bool ChceckMirroredFinish()
+    private bool CheckMirroredFinish()
     {
         int idx = 0;
         for (int j = 0; j < levelManager.rows; j++)
@@ -87,7 +87,7 @@ public class FinishCheck
     /// Rows alternate direction. After a row, i has stepped one past the edge, so i += dir brings
     /// it back onto the last column.
     /// </summary>
-    private bool ChceckSnakeFinish()
+    private bool CheckSnakeFinish()
     {
         int idx = 0;
         int dir = 1;
@@ -115,7 +115,7 @@ public class FinishCheck
         return true;
     }
 
-    private bool ChceckStandardFinish()
+    private bool CheckStandardFinish()
     {
         int idx = 0;
         for (int j = 0; j < levelManager.rows; j++)
