@@ -8,8 +8,8 @@ public class FinishCheck
     }
 
     /// <summary>
-    /// The order sets the result when several patterns match. On a 1-row grid, standard, snake and
-    /// mirror... standard comes first.
+    /// The order sets the result when several patterns match. On a 1-row grid standard, snake and
+    /// bottom-up all match, and standard comes first.
     /// </summary>
     public FinishType CheckIfFinished()
     {
