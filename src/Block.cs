@@ -132,13 +132,13 @@ public class Block : MonoBehaviour {
 
         Vector3 targetPosition = LevelManager.instance.GetGridPosition(gridX, gridY);
         Vector3 startPosition = transform.parent.position;
-        float transistionTime = 0.25f;
+        float transitionTime = 0.25f;
         float elapsedTime = 0f;
 
-        while (elapsedTime < transistionTime)
+        while (elapsedTime < transitionTime)
         {
             elapsedTime += Time.deltaTime;
-            float t = Mathf.Clamp01(elapsedTime / transistionTime);
+            float t = Mathf.Clamp01(elapsedTime / transitionTime);
             transform.parent.position = new Vector3(
                     Mathf.SmoothStep(startPosition.x, targetPosition.x, t),
                     Mathf.SmoothStep(startPosition.y, targetPosition.y, t), 0);
@@ -152,13 +152,13 @@ public class Block : MonoBehaviour {
 
     private IEnumerator AnimateRotation(int rx, int ry)
     {
-        float transistionTime = 0.35f;
+        float transitionTime = 0.35f;
         float elapsedTime = 0f;
 
-        while (elapsedTime < transistionTime)
+        while (elapsedTime < transitionTime)
         {
             elapsedTime += Time.deltaTime;
-            float t = Mathf.Clamp01(elapsedTime / transistionTime);
+            float t = Mathf.Clamp01(elapsedTime / transitionTime);
             // Tilts up to 30 degrees and back to zero, about the axis that crosses the direction
             // of travel.
             float rotation = Mathf.Sin(t * Mathf.PI) * 30;
@@ -183,7 +183,7 @@ public class Block : MonoBehaviour {
                 width += 1;
             }
 
-            MeshFilter meshfilter = (MeshFilter)Instantiate(NumberModels.instance.numbers[digits[i]]);
+            MeshFilter meshfilter = Instantiate(NumberModels.instance.numbers[digits[i]]);
             meshes.Add(meshfilter);
             width += meshfilter.mesh.bounds.size.x;
         }
