@@ -200,24 +200,24 @@ public class GameMasterServer : MonoBehaviour
         float wwwTimeout = 30;
         // A random query value keeps caches from returning an old copy of the file.
         int random = UnityEngine.Random.Range(1, 10000000);
-        WWW masterserwerWWW = new WWW("https://masterserver.example/shuffly-masterserver.xml?nocache=" + random);
+        WWW masterServerWWW = new WWW("https://masterserver.example/shuffly-masterserver.xml?nocache=" + random);
 
         Debug.Log("Downloading Master Server");
         float elapsed = 0f;
-        while (!masterserwerWWW.isDone && elapsed < wwwTimeout)
+        while (!masterServerWWW.isDone && elapsed < wwwTimeout)
         {
             elapsed += 0.2f;
             yield return new WaitForSeconds(0.2f);
         }
 
-        if (!masterserwerWWW.isDone)
+        if (!masterServerWWW.isDone)
         {
-            masterserwerWWW.Dispose();
+            masterServerWWW.Dispose();
             StartCoroutine(StartMasterServer());
             yield break;
         }
 
-        var masterServerText = masterserwerWWW.text;
+        var masterServerText = masterServerWWW.text;
 
         Debug.LogFormat("Master Server Received: {0}", masterServerText);
 
