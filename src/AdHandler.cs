@@ -320,11 +320,11 @@ public class AdHandler : MonoBehaviour
         List<AdType> adsToShow = CalculatePriorityList();
         bool showingAd = false;
 
-        foreach (AdType str in adsToShow)
+        foreach (AdType adType in adsToShow)
         {
             // Assignment, not comparison: showingAd keeps the result so the no-ad count below only
             // rises when every network was unready.
-            if (showingAd = ShowAd(str))
+            if (showingAd = ShowAd(adType))
             {
                 lastAdShowTime = Time.realtimeSinceStartup + 100;
                 break;
@@ -413,9 +413,8 @@ public class AdHandler : MonoBehaviour
         if (sum == 0)
         {
 
-            var empty_list = new List<AdType> { AdType.AdMob, AdType.UnityADS, AdType.Amazon, AdType.NoADS };
-
-            return empty_list.OrderBy(el => UnityEngine.Random.Range(0f, 100f)).ToList();
+            return new List<AdType> { AdType.AdMob, AdType.UnityADS, AdType.Amazon, AdType.NoADS }
+                .OrderBy(el => UnityEngine.Random.Range(0f, 100f)).ToList();
         }
         Dictionary<AdType, float> fixedList = new Dictionary<AdType, float>();
         fixedList.Add(AdType.AdMob, admob / sum);
@@ -450,8 +449,7 @@ public class AdHandler : MonoBehaviour
 
         if (totalSum == 0)
         {
-            var correctList = list.Select(el => el.Key).OrderBy(el => UnityEngine.Random.Range(0f, 100f)).ToList();
-            return correctList.First();
+            return list.Select(el => el.Key).OrderBy(el => UnityEngine.Random.Range(0f, 100f)).First();
         }
 
         float running_sum = 0;
@@ -466,9 +464,7 @@ public class AdHandler : MonoBehaviour
 
         // Reached only if no draw landed under the running sum; falls back to a uniform random
         // key.
-        var list2 = list.Select(el => el.Key).OrderBy(el => UnityEngine.Random.Range(0f, 100f)).ToList();
-
-        return list2.First();
+        return list.Select(el => el.Key).OrderBy(el => UnityEngine.Random.Range(0f, 100f)).First();
     }
 
     /// <summary>
@@ -489,25 +485,23 @@ public class AdHandler : MonoBehaviour
         float countUnity = PlayerPrefs.GetInt(AdCountUnity, 0);
         float countNoAds = PlayerPrefs.GetInt(AdCountNoAd, 0);
 
-        float totalShowns = countAdmob + countAmazon + countUnity + countNoAds;
+        float totalShown = countAdmob + countAmazon + countUnity + countNoAds;
         // Avoids dividing by zero before anything has been shown; every count is then 0 so order
         // follows the shares alone.
-        if (totalShowns == 0)
+        if (totalShown == 0)
         {
-            totalShowns = 1;
+            totalShown = 1;
         }
 
         Dictionary<AdType, float> adAllocations = new Dictionary<AdType, float>()
         {
-            {AdType.AdMob, admob-((countAdmob/totalShowns)*100) },
-            {AdType.Amazon, amazon-((countAmazon/totalShowns)*100) },
-            {AdType.UnityADS, unity-((countUnity/totalShowns)*100) },
-            {AdType.NoADS, noAds-((countNoAds/totalShowns)*100) }
+            {AdType.AdMob, admob-((countAdmob/totalShown)*100) },
+            {AdType.Amazon, amazon-((countAmazon/totalShown)*100) },
+            {AdType.UnityADS, unity-((countUnity/totalShown)*100) },
+            {AdType.NoADS, noAds-((countNoAds/totalShown)*100) }
         };
 
-        var sortedAdds = adAllocations.OrderByDescending(el => el.Value).Select(el => el.Key).ToList();
-
-        return sortedAdds;
+        return adAllocations.OrderByDescending(el => el.Value).Select(el => el.Key).ToList();
     }
 
     private void OnApplicationQuit()
