@@ -34,7 +34,6 @@ public class BackMenu : MonoBehaviour
         if (paused)
         {
             Time.timeScale = 0;
-            PointerEventData pointer = new PointerEventData(EventSystem.current);
         }
         else
         {

@@ -20,9 +20,6 @@ public class ButtonSound : MonoBehaviour, IPointerDownHandler
         {
             sound = globalSound;
         }
-
-        //Get the button on this gameobject
-        Button btn = GetComponent<Button>();
     }
 
     public void OnPointerDown(PointerEventData eventData)
