@@ -142,6 +142,11 @@ public class AdHandler : MonoBehaviour
             UpdateAdmobBanner();
             UpdateBanner();
         }
+        else if (showingAdmobBanner)
+        {
+            admobBanner.Hide();
+            showingAdmobBanner = false;
+        }
     }
 
     /// <summary>

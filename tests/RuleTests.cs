@@ -144,6 +144,18 @@ public class RuleTests
     }
 
     [Fact]
+    public void ABannerOnScreenGoesDownOnceAdsAreRemoved()
+    {
+        Game.Start();
+        Assert.True(GoogleMobileAds.Api.BannerView.Showing);
+
+        AppStore.OwnForTest("premium");
+        Game.Run("wait 1");
+
+        Assert.False(GoogleMobileAds.Api.BannerView.Showing);
+    }
+
+    [Fact]
     public void FacebookOpensOnlyItsFirstPageWhenTheAppIsLeft()
     {
         Game.Start();
