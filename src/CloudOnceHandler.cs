@@ -161,11 +161,11 @@ public class CloudOnceHandler : MonoBehaviour
             Leaderboards.Big.SubmitScore(big);
         }
 
-        // The cloud flags take the local values, so a completion recorded locally is pushed to the
-        // cloud.
-        CloudVariables.SmallCompleted = PlayerPrefs.GetInt("small_completed", 0);
-        CloudVariables.MediumCompleted = PlayerPrefs.GetInt("medium_completed", 0);
-        CloudVariables.BigCompleted = PlayerPrefs.GetInt("big_completed", 0);
+        // Each cloud flag keeps the higher of its own and the local value, so a completion recorded
+        // locally is pushed to the cloud and one from the cloud is kept for the copy below.
+        CloudVariables.SmallCompleted = Mathf.Max(CloudVariables.SmallCompleted, PlayerPrefs.GetInt("small_completed", 0));
+        CloudVariables.MediumCompleted = Mathf.Max(CloudVariables.MediumCompleted, PlayerPrefs.GetInt("medium_completed", 0));
+        CloudVariables.BigCompleted = Mathf.Max(CloudVariables.BigCompleted, PlayerPrefs.GetInt("big_completed", 0));
 
         if (CloudVariables.SmallCompleted == 1)
         {

@@ -177,6 +177,7 @@ public class JobTests
         Game.Reset();
         PlayerPrefs.SetInt("top_small", 80);
         PlayerPrefs.SetInt("medium_completed", 1);
+        File.WriteAllText("Cloud.json", "{\"SmallCompleted\":\"1\"}");
         Game.Start(keepSaves: true);
 
         Game.Run("click googleplay", "click signin", "wait 1");
@@ -184,6 +185,8 @@ public class JobTests
         Assert.Single(MenuManager.instance.navigationHistory);
         Assert.Contains("[leaderboard] Small: 80", Game.Printed);
         Assert.Equal("1", CloudFile("MediumCompleted"));
+        Assert.Equal("1", CloudFile("SmallCompleted"));
+        Assert.Equal(1, PlayerPrefs.GetInt("small_completed"));
         Assert.Equal("80", CloudFile("leaderboard_Small"));
 
         Game.Run("click menu", "wait 1");

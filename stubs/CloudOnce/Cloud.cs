@@ -25,13 +25,20 @@ namespace Trollpants.CloudOnce.Internal
     {
         private const string FileName = "Cloud.json";
         private static readonly Dictionary<string, KeyValuePair<Func<string>, Action<string>>> values = new Dictionary<string, KeyValuePair<Func<string>, Action<string>>>();
+        internal static Dictionary<string, string> loaded = new Dictionary<string, string>();
 
         /// <summary>
-        /// A cloud value made later under the same key takes the place of the earlier one.
+        /// A cloud value made later under the same key takes the place of the earlier one; one
+        /// made after a load starts with the loaded value.
         /// </summary>
         internal static void Register(string key, Func<string> get, Action<string> set)
         {
             values[key] = new KeyValuePair<Func<string>, Action<string>>(get, set);
+            string loadedValue;
+            if (loaded.TryGetValue(key, out loadedValue))
+            {
+                set(loadedValue);
+            }
         }
 
         internal static Dictionary<string, string> Read()
@@ -59,7 +66,8 @@ namespace Trollpants.CloudOnce.Internal
                 return;
             }
             List<string> changed = new List<string>();
-            foreach (KeyValuePair<string, string> pair in Read())
+            loaded = Read();
+            foreach (KeyValuePair<string, string> pair in loaded)
             {
                 KeyValuePair<Func<string>, Action<string>> value;
                 if (values.TryGetValue(pair.Key, out value) && value.Key() != pair.Value)
@@ -143,6 +151,7 @@ namespace Trollpants.CloudOnce.Internal.Providers
         internal static void ResetForTest()
         {
             Instance = new GooglePlayGamesCloudProvider();
+            CloudStorage.loaded = new Dictionary<string, string>();
         }
     }
 }

@@ -218,6 +218,11 @@ namespace UnityEngine
             return current + Math.Sign(target - current) * maxDelta;
         }
 
+        public static int Max(int a, int b)
+        {
+            return a > b ? a : b;
+        }
+
         public static float Sin(float f)
         {
             return (float)Math.Sin(f);
