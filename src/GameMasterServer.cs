@@ -218,6 +218,7 @@ public class GameMasterServer : MonoBehaviour
         }
 
         var masterServerText = masterServerWWW.text;
+        masterServerWWW.Dispose();
 
         Debug.LogFormat("Master Server Received: {0}", masterServerText);
 
